@@ -1,5 +1,6 @@
 // Stand-in for Unity: the player loop that a host drives one frame at a time, its coroutines, the
-// SynchronizationContext that brings await continuations back to the loop, and scene loading.
+// SynchronizationContext that brings await continuations back to the loop while it runs a frame or
+// loads a scene, and scene loading.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -26,6 +27,7 @@ namespace UnityEngine
         // Update on each active behaviour, then the coroutines and continuations that are due.
         public static void Frame()
         {
+            SynchronizationContext host = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(context);
             inFrame = true;
             foreach (GameObject gameObject in GameObject.scene.ToArray())
@@ -51,6 +53,7 @@ namespace UnityEngine
             context.Run();
             Input.EndFrame();
             inFrame = false;
+            SynchronizationContext.SetSynchronizationContext(host);
             if (sceneToLoad is int index)
                 LoadScene(index);
         }
@@ -61,11 +64,13 @@ namespace UnityEngine
             sceneToLoad = inFrame ? index : null;
             if (inFrame)
                 return;
+            SynchronizationContext host = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(context);
             foreach (GameObject gameObject in GameObject.scene.ToArray())
                 gameObject.Remove();
             coroutines.Clear();
             scenes[index]();
+            SynchronizationContext.SetSynchronizationContext(host);
         }
 
         internal static void Awake(Component component)
