@@ -6,7 +6,15 @@ using Xunit;
 
 public class RuleTests
 {
-    private readonly ChessBoard board = new GameObject("ChessBoard").AddComponent<ChessBoard>();
+    private readonly ChessBoard board = Inactive().AddComponent<ChessBoard>();
+
+    // The board's Awake does not run, so no scene is needed.
+    private static GameObject Inactive()
+    {
+        GameObject gameObject = new GameObject("ChessBoard");
+        gameObject.SetActive(false);
+        return gameObject;
+    }
 
     private T Field<T>(string name) => (T)typeof(ChessBoard).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
 

@@ -40,7 +40,7 @@ public static class EngineServer
                 {
                     body = Answer(path, context.Request.QueryString);
                 }
-                catch (Exception e) when (e is FormatException or IndexOutOfRangeException or ArgumentException)
+                catch (Exception e)
                 {
                     context.Response.StatusCode = 400;
                     body = e.Message;
