@@ -11,7 +11,6 @@ using Xunit;
 
 public class GameTests : IDisposable
 {
-    private static readonly string[] squares = "abcdefgh".SelectMany(file => "12345678".Select(rank => "" + file + rank)).ToArray();
     private readonly TextWriter output = Console.Out;
     private readonly StringWriter speaker = new StringWriter();
     private readonly Game game;
@@ -26,9 +25,9 @@ public class GameTests : IDisposable
 
     public void Dispose() => Console.SetOut(output);
 
-    private string Board() => string.Concat(squares.Select(game.PieceAt));
+    private string Board() => string.Concat(Game.squares.Select(game.PieceAt));
 
-    private string[] Marked(string layer) => squares.Where(s => game.Layer(s) == layer).ToArray();
+    private string[] Marked(string layer) => Game.squares.Where(s => game.Layer(s) == layer).ToArray();
 
     [Fact]
     public void StartSetsTheBoard()

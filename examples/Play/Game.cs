@@ -15,6 +15,9 @@ public class Game
 {
     private static readonly string[] markings = { "Hover", "Highlight", "Last1", "Last2", "King" };
 
+    // a1 to h8, file by file, as the board's tiles are made.
+    public static readonly string[] squares = "abcdefgh".SelectMany(file => "12345678".Select(rank => "" + file + rank)).ToArray();
+
     public GameObject board { get; private set; }
     public GameObject victoryScreen { get; private set; }
     public TextMeshPro text { get; private set; }
@@ -130,10 +133,10 @@ public class Game
 
     public IEnumerable<ChessPiece> Captured() => Pieces().Where(p => p.transform.localScale.x < 0.5f);
 
-    // The tile's layer name; tiles are the board's first 64 children, file by file.
+    // The tile's layer name; tiles are the board's first 64 children.
     public string Layer(string square)
     {
-        int layer = board.transform.GetChild((square[0] - 'a') * 8 + square[1] - '1').gameObject.layer;
+        int layer = board.transform.GetChild(Array.IndexOf(squares, square)).gameObject.layer;
         return markings.FirstOrDefault(m => LayerMask.NameToLayer(m) == layer) ?? "Tile";
     }
 
@@ -145,7 +148,6 @@ public class Game
             output.WriteLine(rank + " " + string.Join(" ", "abcdefgh".Select(file => PieceAt("" + file + rank))));
         }
         output.WriteLine("  a b c d e f g h");
-        IEnumerable<string> squares = "abcdefgh".SelectMany(file => Enumerable.Range(1, 8).Select(rank => "" + file + rank));
         output.WriteLine("Marked: " + string.Join(", ", squares.Where(s => Layer(s) != "Tile").Select(s => s + " " + Layer(s))));
         output.WriteLine("Captured: " + string.Join(" ", Captured().Select(Letter)));
         if (victoryScreen.activeSelf)
