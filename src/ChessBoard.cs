@@ -163,8 +163,9 @@ public class ChessBoard : MonoBehaviour
         }
 
         // The snapshot is taken only on the player's turn with a prediction loaded, which lets
-        // quitSimulate always hand the turn back to white.
-        if (Input.GetKeyDown(KeyCode.S) && this.botdatamoves.hasData && this.isWhiteTurn)
+        // quitSimulate always hand the turn back to white, and not again in simulate mode, where
+        // it would keep the simulated board.
+        if (Input.GetKeyDown(KeyCode.S) && this.botdatamoves.hasData && this.isWhiteTurn && !this.botdatamoves.readySimulate)
         {
             audio.PlaySFX(audio.checkmate);
             this.copyData();

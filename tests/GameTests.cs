@@ -121,6 +121,8 @@ public class GameTests : IDisposable
         game.Do("m");
         Assert.Equal('.', game.PieceAt(next.Substring(0, 2)));
         Assert.NotEqual('.', game.PieceAt(next.Substring(2, 2)));
+        // A second S in simulate mode keeps the snapshot taken by the first.
+        game.Do("s");
         game.Do("n");
         Assert.Equal(played, Board());
         while (game.text.text.Contains("Press m to go next"))
