@@ -445,7 +445,8 @@ public class ChessBoard : MonoBehaviour
     public async void loadCheckMate(bool bot)
     {
 
-        this.check_mate = bool.Parse(await GetRequest("http://127.0.0.1:8000/ischeckmate"));
+        // A failed request, which gives null, reads as no checkmate.
+        this.check_mate = bool.Parse(await GetRequest("http://127.0.0.1:8000/ischeckmate") ?? "false");
         if (this.check_mate == true)
         {
             // check don mat
@@ -851,7 +852,7 @@ public class ChessBoard : MonoBehaviour
 
     /// <summary>
     /// Clears the last prediction and sets thinking so the text shows the bot thinking during the
-    /// search. A reply of "[]" leaves the board unchanged.
+    /// search. A reply of "[]", or a failed request, leaves the board unchanged.
     /// </summary>
     public async void goBestMove(int type)
     {
@@ -864,7 +865,7 @@ public class ChessBoard : MonoBehaviour
         // show simulate
         this.textsimulate.text = this.updateMyText();
 
-        string json_click_bot = await GetRequest("http://127.0.0.1:8000/searchbestmove/" + type);
+        string json_click_bot = await GetRequest("http://127.0.0.1:8000/searchbestmove/" + type) ?? "[]";
         Debug.Log("wait search json " + json_click_bot);
         if (json_click_bot != "[]")
         {
@@ -973,7 +974,8 @@ public class ChessBoard : MonoBehaviour
 
     public async void loadInCheck()
     {
-        this.in_check = bool.Parse(await GetRequest("http://127.0.0.1:8000/incheck"));
+        // A failed request, which gives null, reads as no check.
+        this.in_check = bool.Parse(await GetRequest("http://127.0.0.1:8000/incheck") ?? "false");
 
         if (this.in_check == true)
         {
@@ -992,9 +994,9 @@ public class ChessBoard : MonoBehaviour
 
         string result = await GetRequest(uri);
         Debug.Log("Request completed, result: " + result);
-        this.json_click = result;
+        this.json_click = result ?? "[]";
 
-        // "[]" means the piece has no legal moves, and nothing is highlighted.
+        // "[]" means the piece has no legal moves, or the request failed, and nothing is highlighted.
         if (json_click != "[]"){
             Debug.Log(json_click);
             string[] numbers = json_click.Trim('[', ']').Split(',');

@@ -31,6 +31,18 @@ public class RuleTests
         Assert.True(data.hasData);
     }
 
+    [Fact]
+    public void GetMoveTakesAFailedRequestAsNoLegalMoves()
+    {
+        // A request for no square fails, whether or not the engine server runs.
+        board.GetMove("http://127.0.0.1:8000/legalmovesfromsq/");
+        while (PlayerLoop.pending || Field<string>("json_click") == "")
+        {
+            PlayerLoop.Frame();
+        }
+        Assert.False(board.jsonContain(0));
+    }
+
     [Theory]
     [InlineData("[12,16]", 1, false)]
     [InlineData("[8,12]", 12, true)]
