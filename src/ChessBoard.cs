@@ -324,6 +324,16 @@ public class ChessBoard : MonoBehaviour
                         chessPieces[this.currentlyDragging.currentX, this.currentlyDragging.currentY].SetPosition(GetCenterTile(this.currentlyDragging.currentX, this.currentlyDragging.currentY));
                         PositionSinglePiece(this.currentlyDragging.currentX, this.currentlyDragging.currentY);
                     }
+                    // Castling moves the rook over the king too, loaded into json_click as the bot's
+                    // is, and the turn that its MoveTo flips is flipped back.
+                    if (this.currentlyDragging.type == ChessPieceType.King && Math.Abs(to_square - from_square_drag) == 2)
+                    {
+                        int rook_from = to_square > from_square_drag ? to_square + 1 : to_square - 2;
+                        int rook_to = (from_square_drag + to_square) / 2;
+                        this.json_click = "[" + rook_to + "]";
+                        MoveTo(chessPieces[rook_from % 8, rook_from / 8], rook_to % 8, rook_to / 8, false);
+                        isWhiteTurn = !isWhiteTurn;
+                    }
                     // Cleared before PushMove so the release branch does not run again on a later
                     // frame.
                     this.currentlyDragging = null;
@@ -540,7 +550,7 @@ public class ChessBoard : MonoBehaviour
 
                 ChessPiece roobot = this.chessPieces[0, to_squarey];
                 roobot.SetPosition(this.GetCenterTile(3, to_squarey));
-
+                this.json_click = "[" + (to_squarey * 8 + 3) + "]";
                 this.MoveTo(roobot, 3, to_squarey, pre);
 
 
@@ -550,11 +560,23 @@ public class ChessBoard : MonoBehaviour
                 ChessPiece roobot = this.chessPieces[7, to_squarey];
 
                 roobot.SetPosition(GetCenterTile(5, to_squarey));
-
+                this.json_click = "[" + (to_squarey * 8 + 5) + "]";
                 this.MoveTo(roobot, 5, to_squarey, pre);
 
             }
-
+            // Stepping back over castling takes the rook back to its corner.
+            else if (from_squarex == 2)
+            {
+                this.json_click = "[" + (to_squarey * 8) + "]";
+                this.MoveTo(this.chessPieces[3, to_squarey], 0, to_squarey, false);
+            }
+            else if (from_squarex == 6)
+            {
+                this.json_click = "[" + (to_squarey * 8 + 7) + "]";
+                this.MoveTo(this.chessPieces[5, to_squarey], 7, to_squarey, false);
+            }
+            // Castling is one move, so the turn that the rook's MoveTo flipped is flipped back.
+            this.isWhiteTurn = !this.isWhiteTurn;
         }
 
         if (bot1.type == ChessPieceType.Pawn && to_squarey == 0)
@@ -907,7 +929,7 @@ public class ChessBoard : MonoBehaviour
                     
                     ChessPiece roobot = this.chessPieces[0, to_squarey];
                     roobot.SetPosition(this.GetCenterTile(3, to_squarey));
-
+                    this.json_click = "[" + (to_squarey * 8 + 3) + "]";
                     this.MoveTo(roobot, 3, to_squarey,false);
 
 
@@ -917,11 +939,12 @@ public class ChessBoard : MonoBehaviour
                     ChessPiece roobot = this.chessPieces[7, to_squarey];
 
                     roobot.SetPosition(GetCenterTile(5, to_squarey));
-
+                    this.json_click = "[" + (to_squarey * 8 + 5) + "]";
                     this.MoveTo(roobot, 5, to_squarey,false);
 
                 }
-
+                // Castling is one move, so the turn that the rook's MoveTo flipped is flipped back.
+                this.isWhiteTurn = !this.isWhiteTurn;
             }
 
             // Only black promotes here, and always to a queen. The pawn is parked off the board as

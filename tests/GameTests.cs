@@ -96,6 +96,34 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void CastlingMovesTheRookToo()
+    {
+        // The bot's line after g1f3 is c8g4, e1g1, e8g8, and it castles after e1g1 too.
+        foreach (string move in new[] { "d2d4", "c2c4", "b1c3", "e2e3", "f1d3", "g1f3" })
+        {
+            game.Do(move);
+        }
+        string[] kingSides = { "e1", "f1", "g1", "h1", "e8", "f8", "g8", "h8" };
+        string played = Board();
+        game.Do("s");
+        game.Do("m");
+        Assert.Contains("Turn: Your turn", game.text.text);
+        game.Do("m");
+        Assert.Equal(".RK..rk.", string.Concat(kingSides.Select(game.PieceAt)));
+        game.Do("n");
+        game.Do("n");
+        Assert.Equal(played, Board());
+        game.Do("z");
+        game.Do("e1g1");
+        // Simulate mode and back lays the pieces out again from the board's grid.
+        game.Do("s");
+        game.Do("z");
+        Assert.Equal(".RK..rk.", string.Concat(kingSides.Select(game.PieceAt)));
+        game.Press("a2");
+        Assert.Equal(new[] { "a3", "a4" }, Marked("Highlight"));
+    }
+
+    [Fact]
     public void BotMatesAfterF3AndG4()
     {
         game.Do("f2f3");
