@@ -1409,6 +1409,14 @@ public class ChessBoard : MonoBehaviour
             }
         }
 
+        // En passant: a pawn that moves aside onto an empty square takes the pawn beside the square
+        // it left.
+        if (!reback && cp.type == ChessPieceType.Pawn && x != previousPosition.x && chessPieces[x, y] == null)
+        {
+            chessPieces[x, y] = chessPieces[x, previousPosition.y];
+            chessPieces[x, previousPosition.y] = null;
+        }
+
         // If we're offsided and hit another piece
         if (chessPieces[x, y] != null)
         {

@@ -96,6 +96,18 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void EnPassantTakesThePassedPawn()
+    {
+        // After the bishop is given away, the bot answers e4e5 with d7d5, past the pawn on e5.
+        game.Do("e2e4");
+        game.Do("f1a6");
+        game.Do("e4e5");
+        game.Do("e5d6");
+        Assert.Equal('.', game.PieceAt("d5"));
+        Assert.Contains('p', game.Captured().Select(Game.Letter));
+    }
+
+    [Fact]
     public void CastlingMovesTheRookToo()
     {
         // The bot's line after g1f3 is c8g4, e1g1, e8g8, and it castles after e1g1 too.
