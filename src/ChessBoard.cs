@@ -1,6 +1,7 @@
 using System; 
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -579,12 +580,14 @@ public class ChessBoard : MonoBehaviour
             this.isWhiteTurn = !this.isWhiteTurn;
         }
 
-        if (bot1.type == ChessPieceType.Pawn && to_squarey == 0)
+        // The line holds both sides' moves, so a pawn of either team that reaches its last rank
+        // becomes a queen of its team.
+        if (bot1.type == ChessPieceType.Pawn && (to_squarey == 0 || to_squarey == 7))
         {
 
             bot1.SetPosition(this.GetCenterTile(200, 200));
             
-            this.chessPieces[to_squarex, to_squarey] = SpawnSinglePiece(ChessPieceType.Queen, 1);
+            this.chessPieces[to_squarex, to_squarey] = SpawnSinglePiece(ChessPieceType.Queen, bot1.team);
             this.chessPieces[to_squarex, to_squarey].SetPosition(this.GetCenterTile(to_squarex, to_squarey));
             PositionSinglePiece(to_squarex, to_squarey);
         }
@@ -599,6 +602,14 @@ public class ChessBoard : MonoBehaviour
     public void quitSimulate()
     {
         this.RemoveHighlightTiles();
+        // A queen promoted during the line is in no snapshot, so it is destroyed, not left standing.
+        foreach (ChessPiece piece in this.chessPieces.Cast<ChessPiece>().Concat(this.deadBlacks).Concat(this.deadWhites))
+        {
+            if (piece != null && !this.chessPieces_copy.Cast<ChessPiece>().Contains(piece) && !this.deadBlacks_copy.Contains(piece) && !this.deadWhites_copy.Contains(piece))
+            {
+                Destroy(piece.gameObject);
+            }
+        }
         for (int x = 0; x < TILE_COUNT_X; x++)
         {
             for (int y = 0; y < TILE_COUNT_Y; y++)
