@@ -535,34 +535,34 @@ public class ChessBoard : MonoBehaviour
         int to_squarex = this.to_bot % 8;
 
         int to_squarey = this.to_bot / 8;
-        ChessPiece bot1 = this.chessPieces[from_squarex, from_squarey];
+        ChessPiece piece = this.chessPieces[from_squarex, from_squarey];
 
 
         this.chessPieces[from_squarex, from_squarey].SetPosition(this.GetCenterTile(to_squarex, to_squarey));
 
         // As in bot play, MoveTo accepts only squares listed in json_click.
         this.json_click = "[" + this.to_bot + "]";
-        this.MoveTo(bot1, to_squarex, to_squarey,pre);
+        this.MoveTo(piece, to_squarex, to_squarey,pre);
 
-        if (bot1.type == ChessPieceType.King && Math.Abs(to_squarex - from_squarex) == 2)
+        if (piece.type == ChessPieceType.King && Math.Abs(to_squarex - from_squarex) == 2)
         {
             if (to_squarex == 2)
             {
 
-                ChessPiece roobot = this.chessPieces[0, to_squarey];
-                roobot.SetPosition(this.GetCenterTile(3, to_squarey));
+                ChessPiece rook = this.chessPieces[0, to_squarey];
+                rook.SetPosition(this.GetCenterTile(3, to_squarey));
                 this.json_click = "[" + (to_squarey * 8 + 3) + "]";
-                this.MoveTo(roobot, 3, to_squarey, pre);
+                this.MoveTo(rook, 3, to_squarey, pre);
 
 
             }
             else if (to_squarex == 6)
             {
-                ChessPiece roobot = this.chessPieces[7, to_squarey];
+                ChessPiece rook = this.chessPieces[7, to_squarey];
 
-                roobot.SetPosition(GetCenterTile(5, to_squarey));
+                rook.SetPosition(GetCenterTile(5, to_squarey));
                 this.json_click = "[" + (to_squarey * 8 + 5) + "]";
-                this.MoveTo(roobot, 5, to_squarey, pre);
+                this.MoveTo(rook, 5, to_squarey, pre);
 
             }
             // Stepping back over castling takes the rook back to its corner.
@@ -582,12 +582,12 @@ public class ChessBoard : MonoBehaviour
 
         // The line holds both sides' moves, so a pawn of either team that reaches its last rank
         // becomes a queen of its team.
-        if (bot1.type == ChessPieceType.Pawn && (to_squarey == 0 || to_squarey == 7))
+        if (piece.type == ChessPieceType.Pawn && (to_squarey == 0 || to_squarey == 7))
         {
 
-            bot1.SetPosition(this.GetCenterTile(200, 200));
+            piece.SetPosition(this.GetCenterTile(200, 200));
             
-            this.chessPieces[to_squarex, to_squarey] = SpawnSinglePiece(ChessPieceType.Queen, bot1.team);
+            this.chessPieces[to_squarex, to_squarey] = SpawnSinglePiece(ChessPieceType.Queen, piece.team);
             this.chessPieces[to_squarex, to_squarey].SetPosition(this.GetCenterTile(to_squarex, to_squarey));
             PositionSinglePiece(to_squarex, to_squarey);
         }
@@ -638,20 +638,20 @@ public class ChessBoard : MonoBehaviour
 
         // Dead pieces are laid out again from the snapshot with the same offsets MoveTo uses,
         // counting from one.
-        foreach(ChessPiece bot in this.deadBlacks_copy)
+        foreach (ChessPiece piece in this.deadBlacks_copy)
         {
-            this.deadBlacks.Add(bot);
-            bot.SetScale(Vector3.one * deathSize);
-            bot.SetPosition(
+            this.deadBlacks.Add(piece);
+            piece.SetScale(Vector3.one * deathSize);
+            piece.SetPosition(
                 new Vector3(-1 * tileSize, 0.17f, (8 + 0.55f) * tileSize) - bounds +
                 new Vector3(tileSize / 2, 0, tileSize / 2) + (Vector3.back * deathSpacing) * deadBlacks.Count);
        
         }
-        foreach (ChessPiece bot in this.deadWhites_copy)
+        foreach (ChessPiece piece in this.deadWhites_copy)
         {
-            this.deadWhites.Add(bot);
-            bot.SetScale(Vector3.one * deathSize);
-            bot.SetPosition(
+            this.deadWhites.Add(piece);
+            piece.SetScale(Vector3.one * deathSize);
+            piece.SetPosition(
                 new Vector3(8 * tileSize, 0.18f, -1.7f * tileSize) - bounds +
                 new Vector3(tileSize / 2, 0, tileSize / 2) + (Vector3.forward * deathSpacing) * deadWhites.Count);
         }
@@ -693,12 +693,12 @@ public class ChessBoard : MonoBehaviour
         this.deadBlacks_copy = new List<ChessPiece>();
         this.deadWhites_copy = new List<ChessPiece>();
 
-        foreach (ChessPiece x in this.deadBlacks) {
-            this.deadBlacks_copy.Add(x);
+        foreach (ChessPiece piece in this.deadBlacks) {
+            this.deadBlacks_copy.Add(piece);
         }
-        foreach (ChessPiece x in this.deadWhites)
+        foreach (ChessPiece piece in this.deadWhites)
         {
-            this.deadWhites_copy.Add(x);
+            this.deadWhites_copy.Add(piece);
         }
 
     }
@@ -713,11 +713,11 @@ public class ChessBoard : MonoBehaviour
 
         this.botdatamoves = new JSONdata();
         char[] splitchar = { '|' };
-        String[] bigstr = result.Split(splitchar);
-        string move = bigstr[0];
-        string movemore = bigstr[1];
-        string tobot = bigstr[2];
-        string time = bigstr[3];
+        String[] fields = result.Split(splitchar);
+        string move = fields[0];
+        string movemore = fields[1];
+        string bestMove = fields[2];
+        string time = fields[3];
 
 
 
@@ -757,9 +757,9 @@ public class ChessBoard : MonoBehaviour
 
         int lengthMore = 0;
 
-        foreach (string have in morestr)
+        foreach (string uci in morestr)
         {
-            botdatamoves.movesuci[lengthMore] = have;
+            botdatamoves.movesuci[lengthMore] = uci;
             lengthMore ++;
            
         }
@@ -769,9 +769,9 @@ public class ChessBoard : MonoBehaviour
 
         // Two leading characters and one trailing character are trimmed. The first two numbers are
         // the move's from and to squares.
-        string[] tobestt = tobot.Substring(2 , tobot.Length - 3).Split(',');
-        this.botdatamoves.movefrom = int.Parse(tobestt[0]);
-        this.botdatamoves.moveto = int.Parse(tobestt[1]);
+        string[] bestSquares = bestMove.Substring(2 , bestMove.Length - 3).Split(',');
+        this.botdatamoves.movefrom = int.Parse(bestSquares[0]);
+        this.botdatamoves.moveto = int.Parse(bestSquares[1]);
         this.botdatamoves.hasData = true;
         // The time keeps at most four characters, so "0.12345" shows as "0.12".
         time = time.Substring(2, time.Length - 3);
@@ -843,13 +843,13 @@ public class ChessBoard : MonoBehaviour
                 // separator.
                 for (int i = 0; i < 6; i++)
                 {
-                    string abc = this.botdatamoves.movesuci[i];
-                    moreStr = moreStr + abc + ", ";
+                    string uci = this.botdatamoves.movesuci[i];
+                    moreStr = moreStr + uci + ", ";
                     // The simulate line lists the first moveindex entries.
                     if (botdatamoves.readySimulate && more < this.botdatamoves.moveindex)
                     {
 
-                        simulateStr = simulateStr + abc + " > ";
+                        simulateStr = simulateStr + uci + " > ";
                         more += 1;
                     }
                 }
@@ -924,34 +924,34 @@ public class ChessBoard : MonoBehaviour
 
             int to_squarey = this.to_bot / 8;
        
-            ChessPiece bot1 = this.chessPieces[from_squarex, from_squarey];
+            ChessPiece piece = this.chessPieces[from_squarex, from_squarey];
 
             this.chessPieces[from_squarex, from_squarey].SetPosition(this.GetCenterTile(to_squarex, to_squarey));
 
             // MoveTo rejects squares missing from json_click, so the bot's target is loaded as a
             // one-item list before the move and cleared after it.
             this.json_click = "[" + this.to_bot + "]"; 
-            this.MoveTo(bot1, to_squarex, to_squarey,false);
+            this.MoveTo(piece, to_squarex, to_squarey,false);
             
-            if (bot1.type == ChessPieceType.King && Math.Abs(to_squarex - from_squarex) == 2)
+            if (piece.type == ChessPieceType.King && Math.Abs(to_squarex - from_squarex) == 2)
             {
                 if (to_squarex == 2)
                 {
                     
-                    ChessPiece roobot = this.chessPieces[0, to_squarey];
-                    roobot.SetPosition(this.GetCenterTile(3, to_squarey));
+                    ChessPiece rook = this.chessPieces[0, to_squarey];
+                    rook.SetPosition(this.GetCenterTile(3, to_squarey));
                     this.json_click = "[" + (to_squarey * 8 + 3) + "]";
-                    this.MoveTo(roobot, 3, to_squarey,false);
+                    this.MoveTo(rook, 3, to_squarey,false);
 
 
                 }
                 else if (to_squarex == 6)
                 {
-                    ChessPiece roobot = this.chessPieces[7, to_squarey];
+                    ChessPiece rook = this.chessPieces[7, to_squarey];
 
-                    roobot.SetPosition(GetCenterTile(5, to_squarey));
+                    rook.SetPosition(GetCenterTile(5, to_squarey));
                     this.json_click = "[" + (to_squarey * 8 + 5) + "]";
-                    this.MoveTo(roobot, 5, to_squarey,false);
+                    this.MoveTo(rook, 5, to_squarey,false);
 
                 }
                 // Castling is one move, so the turn that the rook's MoveTo flipped is flipped back.
@@ -960,9 +960,9 @@ public class ChessBoard : MonoBehaviour
 
             // Only black promotes here, and always to a queen. The pawn is parked off the board as
             // for white.
-            if (bot1.type == ChessPieceType.Pawn && to_squarey == 0)
+            if (piece.type == ChessPieceType.Pawn && to_squarey == 0)
             {
-                bot1.SetPosition(this.GetCenterTile(200, 200));
+                piece.SetPosition(this.GetCenterTile(200, 200));
                 
                 chessPieces[to_squarex, to_squarey] = SpawnSinglePiece(ChessPieceType.Queen, 1);
                 this.chessPieces[to_squarex, to_squarey].SetPosition(this.GetCenterTile(to_squarex, to_squarey));
@@ -988,15 +988,15 @@ public class ChessBoard : MonoBehaviour
     public void king_alert()
     {
         
-        foreach (var a1 in chessPieces)
+        foreach (var piece in chessPieces)
         {
-            int wicheteam = this.isWhiteTurn ? 0 : 1;
-            if (a1 != null)
+            int team = this.isWhiteTurn ? 0 : 1;
+            if (piece != null)
             {
                 
-                    if (a1.type == ChessPieceType.King && a1.team == wicheteam)
+                    if (piece.type == ChessPieceType.King && piece.team == team)
                     {
-                        this.tiles[a1.currentX, a1.currentY].layer = LayerMask.NameToLayer("King");
+                        this.tiles[piece.currentX, piece.currentY].layer = LayerMask.NameToLayer("King");
                         Debug.Log("king alert");
                         return;
                     }
