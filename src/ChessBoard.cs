@@ -712,8 +712,7 @@ public class ChessBoard : MonoBehaviour
         // decode string here
 
         this.botdatamoves = new JSONdata();
-        char[] splitchar = { '|' };
-        String[] fields = result.Split(splitchar);
+        String[] fields = result.Split('|');
         string move = fields[0];
         string movemore = fields[1];
         string bestMove = fields[2];
@@ -1095,8 +1094,7 @@ public class ChessBoard : MonoBehaviour
 
         yield return webRequest.SendWebRequest();
 
-        if (webRequest.result != UnityWebRequest.Result.Success
-)
+        if (webRequest.result != UnityWebRequest.Result.Success)
         {
             Debug.Log("Request failed: " + webRequest.error);
             tcs.SetResult(null); // Return null if request failed
@@ -1293,7 +1291,6 @@ public class ChessBoard : MonoBehaviour
         // Difficulty returns to 1, Hard. type is static, so it otherwise carries across scene
         // loads.
         type = 1;
-        this.botdatamoves = new JSONdata();
 
         // reset bot datastate
 
