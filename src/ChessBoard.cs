@@ -256,7 +256,7 @@ public class ChessBoard : MonoBehaviour
 
 
                 // Squares are numbered x + y * 8, so tile (4,1) is square 12.
-                int square = currentHover.x + currentHover.y * 8;
+                int square = currentHover.x + currentHover.y * TILE_COUNT_X;
                 // Leaving a tile restores Highlight if it is a legal target, otherwise Tile. The
                 // last-move and king markings are reapplied below because this reset can erase
                 // them.
@@ -291,7 +291,7 @@ public class ChessBoard : MonoBehaviour
                     {
                         currentlyDragging = chessPieces[hitPosition.x, hitPosition.y];
                         // Same numbering as elsewhere: tile (4,1) sends square 12.
-                        from_square = hitPosition.y * 8 + hitPosition.x;
+                        from_square = hitPosition.y * TILE_COUNT_X + hitPosition.x;
                         GetMove("http://127.0.0.1:8000/legalmovesfromsq/" + from_square);
                     }
                 }
@@ -308,8 +308,8 @@ public class ChessBoard : MonoBehaviour
                 // MoveTo already refuses squares outside json_click, so on an illegal drop the
                 // grid is untouched and only the piece's transform is reset below.
                 MoveTo(currentlyDragging, hitPosition.x, hitPosition.y, false);
-                int to_square = hitPosition.x + hitPosition.y * 8;
-                int from_square_drag = previousPosition.x + previousPosition.y * 8;
+                int to_square = hitPosition.x + hitPosition.y * TILE_COUNT_X;
+                int from_square_drag = previousPosition.x + previousPosition.y * TILE_COUNT_X;
 
                 if (this.jsonContain(to_square))
                 {
@@ -332,7 +332,7 @@ public class ChessBoard : MonoBehaviour
                         int rook_from = to_square > from_square_drag ? to_square + 1 : to_square - 2;
                         int rook_to = (from_square_drag + to_square) / 2;
                         this.json_click = "[" + rook_to + "]";
-                        MoveTo(chessPieces[rook_from % 8, rook_from / 8], rook_to % 8, rook_to / 8, false);
+                        MoveTo(chessPieces[rook_from % TILE_COUNT_X, rook_from / TILE_COUNT_X], rook_to % TILE_COUNT_X, rook_to / TILE_COUNT_X, false);
                         isWhiteTurn = !isWhiteTurn;
                     }
                     // Cleared before PushMove so the release branch does not run again on a later
@@ -363,7 +363,7 @@ public class ChessBoard : MonoBehaviour
             // highight
             if (currentHover != -Vector2Int.one)
             {
-                int square = currentHover.x + currentHover.y * 8;
+                int square = currentHover.x + currentHover.y * TILE_COUNT_X;
 
                 tiles[currentHover.x, currentHover.y].layer = jsonContain(square) ? LayerMask.NameToLayer("Highlight") : LayerMask.NameToLayer("Tile");
                 currentHover = -Vector2Int.one;
@@ -410,12 +410,12 @@ public class ChessBoard : MonoBehaviour
     {
         if (this.fromlast != -1 && this.tolast != -1)
         {
-            int from_Lastx = fromlast % 8;
+            int from_Lastx = fromlast % TILE_COUNT_X;
 
-            int from_Lasty = fromlast / 8;
-            int to_Lastx = tolast % 8;
+            int from_Lasty = fromlast / TILE_COUNT_X;
+            int to_Lastx = tolast % TILE_COUNT_X;
 
-            int to_Lasty = tolast / 8;
+            int to_Lasty = tolast / TILE_COUNT_X;
 
             tiles[from_Lastx, from_Lasty].layer = LayerMask.NameToLayer("Last1");
             tiles[to_Lastx, to_Lasty].layer = LayerMask.NameToLayer("Last2");
@@ -529,12 +529,12 @@ public class ChessBoard : MonoBehaviour
 
     public void moveSimu(bool pre)
     {
-        int from_squarex = this.from_bot % 8;
+        int from_squarex = this.from_bot % TILE_COUNT_X;
 
-        int from_squarey = this.from_bot / 8;
-        int to_squarex = this.to_bot % 8;
+        int from_squarey = this.from_bot / TILE_COUNT_X;
+        int to_squarex = this.to_bot % TILE_COUNT_X;
 
-        int to_squarey = this.to_bot / 8;
+        int to_squarey = this.to_bot / TILE_COUNT_X;
         ChessPiece piece = this.chessPieces[from_squarex, from_squarey];
 
 
@@ -551,7 +551,7 @@ public class ChessBoard : MonoBehaviour
 
                 ChessPiece rook = this.chessPieces[0, to_squarey];
                 rook.SetPosition(this.GetCenterTile(3, to_squarey));
-                this.json_click = "[" + (to_squarey * 8 + 3) + "]";
+                this.json_click = "[" + (to_squarey * TILE_COUNT_X + 3) + "]";
                 this.MoveTo(rook, 3, to_squarey, pre);
 
 
@@ -561,19 +561,19 @@ public class ChessBoard : MonoBehaviour
                 ChessPiece rook = this.chessPieces[7, to_squarey];
 
                 rook.SetPosition(GetCenterTile(5, to_squarey));
-                this.json_click = "[" + (to_squarey * 8 + 5) + "]";
+                this.json_click = "[" + (to_squarey * TILE_COUNT_X + 5) + "]";
                 this.MoveTo(rook, 5, to_squarey, pre);
 
             }
             // Stepping back over castling takes the rook back to its corner.
             else if (from_squarex == 2)
             {
-                this.json_click = "[" + (to_squarey * 8) + "]";
+                this.json_click = "[" + (to_squarey * TILE_COUNT_X) + "]";
                 this.MoveTo(this.chessPieces[3, to_squarey], 0, to_squarey, false);
             }
             else if (from_squarex == 6)
             {
-                this.json_click = "[" + (to_squarey * 8 + 7) + "]";
+                this.json_click = "[" + (to_squarey * TILE_COUNT_X + 7) + "]";
                 this.MoveTo(this.chessPieces[5, to_squarey], 7, to_squarey, false);
             }
             // Castling is one move, so the turn that the rook's MoveTo flipped is flipped back.
@@ -643,7 +643,7 @@ public class ChessBoard : MonoBehaviour
             this.deadBlacks.Add(piece);
             piece.SetScale(Vector3.one * deathSize);
             piece.SetPosition(
-                new Vector3(-1 * tileSize, 0.17f, (8 + 0.55f) * tileSize) - bounds +
+                new Vector3(-1 * tileSize, 0.17f, (TILE_COUNT_Y + 0.55f) * tileSize) - bounds +
                 new Vector3(tileSize / 2, 0, tileSize / 2) + (Vector3.back * deathSpacing) * deadBlacks.Count);
        
         }
@@ -652,7 +652,7 @@ public class ChessBoard : MonoBehaviour
             this.deadWhites.Add(piece);
             piece.SetScale(Vector3.one * deathSize);
             piece.SetPosition(
-                new Vector3(8 * tileSize, 0.18f, -1.7f * tileSize) - bounds +
+                new Vector3(TILE_COUNT_X * tileSize, 0.18f, -1.7f * tileSize) - bounds +
                 new Vector3(tileSize / 2, 0, tileSize / 2) + (Vector3.forward * deathSpacing) * deadWhites.Count);
         }
 
@@ -916,12 +916,12 @@ public class ChessBoard : MonoBehaviour
             this.from_bot = this.botdatamoves.movefrom;
             this.to_bot = this.botdatamoves.moveto;
 
-            int from_squarex = this.from_bot % 8;
+            int from_squarex = this.from_bot % TILE_COUNT_X;
 
-            int from_squarey = this.from_bot / 8;
-            int to_squarex = this.to_bot % 8;
+            int from_squarey = this.from_bot / TILE_COUNT_X;
+            int to_squarex = this.to_bot % TILE_COUNT_X;
 
-            int to_squarey = this.to_bot / 8;
+            int to_squarey = this.to_bot / TILE_COUNT_X;
        
             ChessPiece piece = this.chessPieces[from_squarex, from_squarey];
 
@@ -939,7 +939,7 @@ public class ChessBoard : MonoBehaviour
                     
                     ChessPiece rook = this.chessPieces[0, to_squarey];
                     rook.SetPosition(this.GetCenterTile(3, to_squarey));
-                    this.json_click = "[" + (to_squarey * 8 + 3) + "]";
+                    this.json_click = "[" + (to_squarey * TILE_COUNT_X + 3) + "]";
                     this.MoveTo(rook, 3, to_squarey,false);
 
 
@@ -949,7 +949,7 @@ public class ChessBoard : MonoBehaviour
                     ChessPiece rook = this.chessPieces[7, to_squarey];
 
                     rook.SetPosition(GetCenterTile(5, to_squarey));
-                    this.json_click = "[" + (to_squarey * 8 + 5) + "]";
+                    this.json_click = "[" + (to_squarey * TILE_COUNT_X + 5) + "]";
                     this.MoveTo(rook, 5, to_squarey,false);
 
                 }
@@ -1041,7 +1041,7 @@ public class ChessBoard : MonoBehaviour
                     Debug.LogError("Invalid number: " + str);
                 }
 
-                HighlightTiles(num % 8, num / 8);
+                HighlightTiles(num % TILE_COUNT_X, num / TILE_COUNT_X);
     
             }
         }
@@ -1367,7 +1367,7 @@ public class ChessBoard : MonoBehaviour
     /// </summary>
     public bool MoveTo(ChessPiece cp, int x, int y,bool reback)
     {
-        int square = x + y * 8;
+        int square = x + y * TILE_COUNT_X;
         if (!this.jsonContain(square)) { 
             return false;
         }
@@ -1452,7 +1452,7 @@ public class ChessBoard : MonoBehaviour
                     deadWhites.Add(ocp);
                     audio.PlaySFX(audio.capture);
                     ocp.SetScale(Vector3.one * deathSize);
-                    ocp.SetPosition(new Vector3(8 * tileSize, 0.18f, -1.7f * tileSize) - bounds +
+                    ocp.SetPosition(new Vector3(TILE_COUNT_X * tileSize, 0.18f, -1.7f * tileSize) - bounds +
                         new Vector3(tileSize / 2, 0, tileSize / 2) +
                         (Vector3.forward * deathSpacing) * deadWhites.Count);
                 }
@@ -1470,7 +1470,7 @@ public class ChessBoard : MonoBehaviour
                     this.character.SetBool("isMovingPiece", true);
                     ocp.SetScale(Vector3.one * deathSize);
                     ocp.SetPosition(
-                        new Vector3(-1 * tileSize, 0.17f, (8 + 0.55f) * tileSize) - bounds +
+                        new Vector3(-1 * tileSize, 0.17f, (TILE_COUNT_Y + 0.55f) * tileSize) - bounds +
                         new Vector3(tileSize / 2, 0, tileSize / 2) + (Vector3.back * deathSpacing) * deadBlacks.Count);
                 }
             }
